@@ -95,7 +95,7 @@ public static class Program {
         return t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
     }
 
-    // Every active text as "path: text", the board a row a line and the colour panel,
+    // Every active text as "path: text", each star as its sprite or animation state, the board a row a line and the colour panel,
     // each panel as the number of its colour in BlockInfo.PanelColor ("." the empty cell, "#" a wall).
     public static string Show() {
         StringBuilder sb = new StringBuilder();
@@ -103,6 +103,10 @@ public static class Program {
             TextMesh text = go.GetComponent<TextMesh>();
             if ( text != null && text.text != "" ) {
                 sb.Append(PathOf(go.transform) + ": " + text.text.Replace("\n", " | ") + "\n");
+            }
+            if ( go.name.StartsWith("star", StringComparison.OrdinalIgnoreCase) ) {
+                Animator anim = go.GetComponent<Animator>();
+                sb.Append(PathOf(go.transform) + ": " + (anim != null ? anim.state : go.GetComponent<SpriteRenderer>().sprite.name) + "\n");
             }
         }
         GameObject game = Find("Main/GAME");
