@@ -95,7 +95,8 @@ public static class Program {
         return t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
     }
 
-    // Every active text as "path: text", each star as its sprite or animation state, the board a row a line and the colour panel,
+    // Every active text as "path: text", each star as its sprite or animation state, the board a row a line
+    // (unless its panels have played out) and the colour panel,
     // each panel as the number of its colour in BlockInfo.PanelColor ("." the empty cell, "#" a wall).
     public static string Show() {
         StringBuilder sb = new StringBuilder();
@@ -112,7 +113,9 @@ public static class Program {
         GameObject game = Find("Main/GAME");
         ColorGame colorGame = game.GetComponent<ColorGame>();
         Transform block = Find("Main/GAME/GAME_Stage/BlockNode").transform;
-        for ( int y = 0; y < colorGame.GetStageHeight(); y++ ) {
+        Transform first = block.FindChild("0_0");
+        bool played = first != null && first.GetComponent<Animator>().state == "PanelOUT";
+        for ( int y = 0; !played && y < colorGame.GetStageHeight(); y++ ) {
             List<string> row = new List<string>();
             for ( int x = 0; x < colorGame.GetStageWidth(); x++ ) {
                 Transform panel = block.FindChild(x + "_" + y);

@@ -118,15 +118,6 @@ namespace UnityEngine {
             Values[key] = value.ToString();
         }
 
-        public static string GetString(string key, string defaultValue = "") {
-            string v;
-            return Values.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
-        public static void SetString(string key, string value) {
-            Values[key] = value;
-        }
-
         public static void Save() {
             Directory.CreateDirectory(Application.persistentDataPath);
             List<string> lines = new List<string>();
