@@ -357,7 +357,7 @@ public class ColorGame : MonoBehaviour {
 		}else if( string.Compare("&",0,name,0,1) == 0 ){
 			string fileData = GameCtrl.mWriteDataPath + name.Substring(1, name.Length - 2);
 
-			string text = System.IO.File.ReadAllText(fileData);
+			string text = System.IO.File.Exists(fileData) ? System.IO.File.ReadAllText(fileData) : null;
 			if (text == null)
 			{
 				Debug.Log (string.Format ("file {0} not found!!", name));
@@ -1056,6 +1056,11 @@ public class ColorGame : MonoBehaviour {
 		if( mOldPosX == mNewPosX && mOldPosY == mNewPosY ){	//同じ位置を押しても処理がここで終わる
 			return;
 		}
+		if( ( mFloorInfo[mNewPosX,mNewPosY] & BlockInfo.EWALL_FLAG.KABE ) != 0 ){	//a wall never moves (the diagonal choice can pick one)
+			mNewPosX = mOldPosX;
+			mNewPosY = mOldPosY;
+			return;
+		}
 		if( GameStrokeCount >= 999 ){
 			return;
 		}
@@ -1128,6 +1133,11 @@ public class ColorGame : MonoBehaviour {
 
 		mMovFloor.SetActive(true);
 		mMovFloor.transform.localPosition = mFloorPos;
+		//step the colour back two, so the slide's step forward leaves it one back
+		int col = ((int)mFloorInfo[mNewPosX, mNewPosY] & 0x0F);
+		int back = (col + mPanelCol - 3) % mPanelCol + 1;
+		mColorScoreNow += back - col;
+		mFloorInfo[mNewPosX, mNewPosY] = (BlockInfo.EWALL_FLAG)(0x0100 | back);
 		mMovFloor.GetComponent<SpriteRenderer>().color = mBlockInfo.GetPanelColor(mFloorInfo[mNewPosX, mNewPosY], mColIndex, mPanelCol);
 
 		//開始時間初期化
