@@ -16,7 +16,11 @@ public static class Program {
         string line;
         while ( (line = Console.ReadLine()) != null ) {
             Console.WriteLine("> " + line);
-            Console.Write(Run(line));
+            try {
+                Console.Write(Run(line));
+            } catch ( ArgumentException e ) {
+                Console.WriteLine(e.Message);
+            }
         }
     }
 
