@@ -136,8 +136,7 @@ namespace UnityEngine {
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Clamp(float value, float min, float max) { return Math.Max(min, Math.Min(max, value)); }
-        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+        public static float Clamp01(float value) { return Math.Max(0f, Math.Min(1f, value)); }
     }
 
     public static class Random {

@@ -239,10 +239,6 @@ namespace UnityEngine {
             return null;
         }
 
-        public Transform Find(string name) {
-            return FindChild(name);
-        }
-
         // The scale of this object in the world (no rotation in the stand-in).
         public Vector3 lossyScale {
             get {
