@@ -22,9 +22,8 @@ namespace UnityEngine {
         public static void Destroy(Object obj) {
             GameObject go = obj as GameObject;
             if (go != null) {
-                go.transform.parent = null;
-                Engine.mRoots.Remove(go);
                 go.MarkDestroyed();
+                go.transform.parent = null;
             }
         }
 
