@@ -245,7 +245,7 @@ public class SelectMenuCtrl : MonoBehaviour
         for (int i = 0; i < mItemMax; i++)
         {
             mItem[i].CheckFlag = false;
-            mItem[i].GetComponent<AnimatorCtrl>().StartIN(i < 4 ? i + 2 : 0);
+            mItem[i].GetComponent<AnimatorCtrl>().StartIN(i < 5 ? i + 2 : 0);
             mItem[i].transform.FindChild("Icon base").GetComponent<SpriteRenderer>().color = IconBaseColor[(int)mMenuMode];
         }
         if (mItemMax == 0)
