@@ -21,11 +21,20 @@ public class JobTests : Game {
         Run("wait 1.5");
         Assert.Contains("GA: Event Demo/Looping", mLog.ToString());
         Assert.Equal(4, game.GetStageWidth());
+        // the start reports a mistyped number and reads on
+        Console.SetIn(new StringReader("wait abc\nshow\n"));
+        Program.Main();
+        Assert.Matches(@"> wait abc\n.+\n> show\nMain/", mLog.ToString());
     }
 
     [Fact]
     public void J2_ModeButtonOpensItsLevelListThatScrollsAndCancels() {
-        Run("tap Main/MENU Button/CHALLENGE", "wait 1");
+        Run("tap Main/MENU Button/CHALLENGE");
+        // the list takes touches once each of its five visible items has come in
+        Until(() => Get<BottonCtrl>("Main/SELECT Menu/Menu Base/Select Item 0/Select Item").Button);
+        for ( int i = 0; i < 5; i++ ) {
+            Assert.True(Get<Animator>("Main/SELECT Menu/Menu Base/Select Item " + i + "/Select Item").GetBool("Finish"));
+        }
         string shown = Run("show");
         Assert.Contains("Menu Title/TitleBase/Info: CHALLENGE", shown);
         Assert.Contains("Select Item 4/Select Item/Icon base/Text: 00/20", shown);
