@@ -18,7 +18,7 @@ public static class Program {
             Console.WriteLine("> " + line);
             try {
                 Console.Write(Run(line));
-            } catch ( ArgumentException e ) {
+            } catch ( Exception e ) when ( e is ArgumentException || e is FormatException ) {
                 Console.WriteLine(e.Message);
             }
         }
