@@ -4,12 +4,12 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// One test a job of DESIGN.md, J1-J16, driven by taps and frames as a player would.
+// One test a job, driven by taps and frames as a player would.
 public class JobTests : Game {
     private const UserData.ESTAGE_TYPE TR = UserData.ESTAGE_TYPE.TRANING;
 
     [Fact]
-    public void J1_TitleOpensWithTheDemoPlayingItsSolution() {
+    public void TitleOpensWithTheDemoPlayingItsSolution() {
         ColorGame game = Get<ColorGame>("Main/GAME");
         Assert.True(Get<BottonCtrl>("Main/MENU Button/TRANING").Button);
         Assert.False(Program.Find("Main/SELECT Menu").activeSelf);
@@ -28,7 +28,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J2_ModeButtonOpensItsLevelListThatScrollsAndCancels() {
+    public void ModeButtonOpensItsLevelListThatScrollsAndCancels() {
         Run("tap Main/MENU Button/CHALLENGE");
         // the list takes touches once each of its five visible items has come in
         Until(() => Get<BottonCtrl>("Main/SELECT Menu/Menu Base/Select Item 0/Select Item").Button);
@@ -50,7 +50,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J3_LevelOpensItsStageGridWithEachStagesState() {
+    public void LevelOpensItsStageGridWithEachStagesState() {
         UserData.SetClearInfo(TR, 0, 0, 7);
         UserData.SetClearInfo(TR, 0, 1, 5);
         UserData.SetClearInfo(TR, 0, 2, 3);
@@ -70,7 +70,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J4_PlayOpensTheStageAndATapSlidesAPanelStepping() {
+    public void PlayOpensTheStageAndATapSlidesAPanelStepping() {
         OpenStage("TRANING", 0, 0);
         string shown = Run("show");
         Assert.Contains("Main/GAME/Pit/Pit base/stroke:    0/16", shown);
@@ -84,7 +84,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J5_ClearShowsTheResultAndSavesItsStars() {
+    public void ClearShowsTheResultAndSavesItsStars() {
         OpenStage("TRANING", 0, 0);
         Run(Solution("tr_0"));
         string shown = Run("wait 3", "show");
@@ -103,7 +103,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J6_BackTakesTheLastStrokeBack() {
+    public void BackTakesTheLastStrokeBack() {
         OpenStage("TRANING", 1, 0);
         string start = ShowBoard();
         Run("tap " + Board + "0_0", "tap " + Pit + "Back", "wait 1");
@@ -112,7 +112,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J7_PauseStopsTimeAndInputUntilPressedAgain() {
+    public void PauseStopsTimeAndInputUntilPressedAgain() {
         OpenStage("TRANING", 0, 0);
         Run("tap " + Pit + "Play Pause");
         string paused = Run("show");
@@ -127,7 +127,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J8_PitRetryAndResultRetryReloadTheStage() {
+    public void PitRetryAndResultRetryReloadTheStage() {
         OpenStage("TRANING", 0, 0);
         string start = ShowBoard();
         Run("tap " + Board + "0_0", "tap " + Pit + "Retry", "wait 2");
@@ -143,7 +143,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J9_NextOpensTheNextStageButTheLastHasNone() {
+    public void NextOpensTheNextStageButTheLastHasNone() {
         OpenStage("TRANING", 0, 0);
         Run(Solution("tr_0"));
         Run("wait 3", "tap " + Result + "NextBtn/play", "wait 3");
@@ -161,7 +161,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J10_MenuGoesBackToGridAndListAndTheReviewUnlocksSpecial() {
+    public void MenuGoesBackToGridAndListAndTheReviewUnlocksSpecial() {
         OpenStage("TRANING", 0, 0);
         Run("tap " + Pit + "Menu", "wait 2");
         Assert.True(Get<BottonCtrl>(Chip + "01").Button);
@@ -177,7 +177,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J11_HintPlaysAnAdThenTheSolutionThenRestarts() {
+    public void HintPlaysAnAdThenTheSolutionThenRestarts() {
         OpenStage("TRANING", 0, 0);
         string start = ShowBoard();
         for ( int i = 0; i < 6; i++ ) {
@@ -204,7 +204,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J12_MovieKeyAndNextMoviePlayAnAdBeforeTheStage() {
+    public void MovieKeyAndNextMoviePlayAnAdBeforeTheStage() {
         UserData.SetClearInfo(UserData.ESTAGE_TYPE.CHARENG, 0, 0, 7);
         Run("tap Main/MENU Button/CHALLENGE", "wait 1", "tap Main/SELECT Menu/Menu Base/Select Item 0/Select Item", "wait 1");
         Assert.Contains("chip 02/star: MovieKey", Run("show"));
@@ -226,7 +226,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J13_ShareHidesTheButtonsSharesTheScoreAndComesBack() {
+    public void ShareHidesTheButtonsSharesTheScoreAndComesBack() {
         OpenStage("TRANING", 0, 0);
         Run(Solution("tr_0"));
         Run("wait 3");
@@ -241,7 +241,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J14_CrazyBuildsTheMinutesBoardAndDropsItsRecord() {
+    public void CrazyBuildsTheMinutesBoardAndDropsItsRecord() {
         Run("tap Main/MENU Button/CRAZY", "wait 1", "tap Main/SELECT Menu/Menu Base/Select Item 0/Select Item", "wait 1");
         DateTime now = DateTime.UtcNow;
         int seed = now.Month * 46080 + now.Day * 1440 + now.Hour * 60 + now.Minute;
@@ -261,7 +261,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J15_LoadDataReadsResourcesSaveFolderAndDrivePaths() {
+    public void LoadDataReadsResourcesSaveFolderAndDrivePaths() {
         OpenStage("TRANING", 0, 0);
         ColorGame game = Get<ColorGame>("Main/GAME");
         string stages = AppContext.BaseDirectory + "/Resources/Stage/";
@@ -284,7 +284,7 @@ public class JobTests : Game {
     }
 
     [Fact]
-    public void J16_InspectorSwitchesPlayTheTraceReplayItAndCloseTheGame() {
+    public void InspectorSwitchesPlayTheTraceReplayItAndCloseTheGame() {
         OpenStage("TRANING", 1, 0);
         string start = ShowBoard();
         ColorGame game = Get<ColorGame>("Main/GAME");
