@@ -93,7 +93,7 @@ public class BottonCtrl : MonoBehaviour {
                 float scale = 1.0f + AnimeAddScale * mTime;
                 Vector3 v = this.transform.localScale;
                 v.x = mScale.x * scale;
-                v.y = mScale.y * scale;;
+                v.y = mScale.y * scale;
                 this.transform.localScale = v;
             }
             break;
@@ -109,7 +109,7 @@ public class BottonCtrl : MonoBehaviour {
                 float scale = 1.0f + AnimeAddScale * mTime;
                 Vector3 v = this.transform.localScale;
                 v.x = mScale.x * scale;
-                v.y = mScale.y * scale;;
+                v.y = mScale.y * scale;
                 this.transform.localScale = v;
             }
             break;
@@ -130,7 +130,7 @@ public class BottonCtrl : MonoBehaviour {
                 float scale = 1.0f + AnimeAddScale * ((1.0f + Mathf.Cos(3.0f*Mathf.PI*mTime))*(1.0f-mTime));
                 Vector3 v = this.transform.localScale;
                 v.x = mScale.x * scale;
-                v.y = mScale.y * scale;;
+                v.y = mScale.y * scale;
                 this.transform.localScale = v;
             }
             break;
@@ -163,7 +163,7 @@ public class BottonCtrl : MonoBehaviour {
                 Bounds v = mRender.bounds;
                 if ( v.Contains( mTouchPos ) ) {
                     if ( TouchMng.IsTouch() ) {
-                        if ( (int)mANum > 4 || mANum == EANI_NUM.NONE ) {
+                        if ( mANum > EANI_NUM.ACTIVE_WAIT || mANum == EANI_NUM.NONE ) {
                             mANum = EANI_NUM.ACTIVE;
                         }
                     } else {
