@@ -54,10 +54,10 @@ public class BlockInfo : MonoBehaviour {
 
     public Color GetPanelColor(EWALL_FLAG wall_info, int offset=0, int max_col=6) {
         if((wall_info & EWALL_FLAG.KABE) == EWALL_FLAG.KABE) {
-            return new Color32((byte)158,(byte)158,(byte)158,(byte)255);
+            return new Color32(158,158,158,255);
         }
         if((wall_info & EWALL_FLAG.PANEL) != EWALL_FLAG.PANEL) {
-            return new Color32((byte)0,(byte)0,(byte)0,(byte)0);
+            return new Color32(0,0,0,0);
         }
         int no = (int)wall_info & (int)EWALL_FLAG.COL_MASK;
         int co = (no - 1 + offset) % max_col;

@@ -500,7 +500,7 @@ public class ColorGame : MonoBehaviour {
 		mStageW = width;
 		mStageH = height;
 		mPanelCol = color;
-		mStrokeVal = (System.Int32)(GameStrokeMax * 0.8f);
+		mStrokeVal = (int)(GameStrokeMax * 0.8f);
 
 		//----一応ストロークの指定があったら上書きしちゃう機能
 		if( stroke != 0 ) mStrokeVal = stroke;

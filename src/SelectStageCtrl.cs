@@ -259,14 +259,14 @@ public class SelectStageCtrl : MonoBehaviour
                 mItemMax = 20;
                 mMenuTitle.text = Localize.GetMess("ch_t_" + id.ToString());
                 if (UserData.instance.CharengPurch[id] == false){
-                    IconBase = IconChipColor[(int)4];
+                    IconBase = IconChipColor[4];
                 }
                 break;
             case SelectMenuCtrl.ETYPE.SPECIAL:
                 mItemMax = 15;
                 mMenuTitle.text = Localize.GetMess("sp_t_" + id.ToString());
                 if (UserData.instance.SpecialPurch[id] == false){
-                    IconBase = IconChipColor[(int)4];
+                    IconBase = IconChipColor[4];
                 }
 
                 break;
