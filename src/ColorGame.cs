@@ -443,7 +443,7 @@ public class ColorGame : MonoBehaviour {
 							
 							//ゲームクリア用の値も加算していく。
 							if( ( mFloorInfo[x,y] & BlockInfo.EWALL_FLAG.PANEL ) == BlockInfo.EWALL_FLAG.PANEL ){
-								mColorScoreMax += ( ( int )mFloorInfo[x,y] & 0x0F ) - 1;
+								mColorScoreMax += ( ( int )mFloorInfo[x,y] & (int)BlockInfo.EWALL_FLAG.COL_MASK ) - 1;
 							}else{
 								mOldPosX = mNewPosX = x;
 								mOldPosY = mNewPosY = y;
@@ -524,7 +524,7 @@ public class ColorGame : MonoBehaviour {
 		for( int y = 0 ; y < mStageH ; y++ ){
 			for( int x = 0 ; x < mStageW ; x++ ){
 				int ix = y*mStageW + x;
-				wallData[ix] = (BlockInfo.EWALL_FLAG)0x0101;	//びっしり色付けておく
+				wallData[ix] = BlockInfo.EWALL_FLAG.PANEL | BlockInfo.EWALL_FLAG.NO_1;	//びっしり色付けておく
 			}
 		}
 		
@@ -553,7 +553,7 @@ public class ColorGame : MonoBehaviour {
 				
 				//ゲームクリア用の値も加算していく。
 				if( ( mFloorInfo[x,y] & BlockInfo.EWALL_FLAG.PANEL ) == BlockInfo.EWALL_FLAG.PANEL ){
-					mColorScoreMax += ( ( int )mFloorInfo[x,y] & 0x0F ) - 1;
+					mColorScoreMax += ( ( int )mFloorInfo[x,y] & (int)BlockInfo.EWALL_FLAG.COL_MASK ) - 1;
 				}else{
 					mOldPosX = mNewPosX = x;
 					mOldPosY = mNewPosY = y;
@@ -623,11 +623,11 @@ public class ColorGame : MonoBehaviour {
 		int	new_ix = ty*mStageW + tx;
 		
 		//最後がパネルブロックなので移動先のデータを色番号進める
-		int col = ( (int)wallData[new_ix] & 0x0f ) -1;	//4であれば3をとる
+		int col = ( (int)wallData[new_ix] & (int)BlockInfo.EWALL_FLAG.COL_MASK ) -1;	//4であれば3をとる
 		col = ( col + ( mPanelCol - 1 ) ) % mPanelCol;
 		
 		//ブロックの情報を移動させる
-		wallData[old_ix] = (BlockInfo.EWALL_FLAG)( 0x0100 | col + 1 );
+		wallData[old_ix] = BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)( col + 1 );
 		//移動先のデータには空のブロックデータを埋め込む
 		wallData[new_ix] = 0;
 		
@@ -1013,9 +1013,9 @@ public class ColorGame : MonoBehaviour {
 	
 			//----色情報を計算する
 			//新たに「新しい色」を計算しないといけない
-			int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & 0x0F);
+			int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & (int)BlockInfo.EWALL_FLAG.COL_MASK);
 			int col2 = (col % mPanelCol) + 1;
-			Color col3 = mBlockInfo.GetPanelColor((BlockInfo.EWALL_FLAG)(0x0100|col2), mColIndex, mPanelCol );
+			Color col3 = mBlockInfo.GetPanelColor(BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2, mColIndex, mPanelCol );
 	
 			//旧情報はPanelMask付いているからそのままでいい
 			Color col1 = mBlockInfo.GetPanelColor( mFloorInfo[mNewPosX,mNewPosY], mColIndex, mPanelCol );
@@ -1034,7 +1034,7 @@ public class ColorGame : MonoBehaviour {
 			mFloorTime = mFloorMoveTime = FloorMoveTime;
 			
 			//以前の位置を更新する パネルマークを外し色マークをつける
-			mFloorInfo[mOldPosX,mOldPosY] = (BlockInfo.EWALL_FLAG)(0x0100| col2 );
+			mFloorInfo[mOldPosX,mOldPosY] = BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2;
 
 			mFloorInfo[mNewPosX,mNewPosY] = 0;	//パネル移動なので移動元は何もなくなる
 		
@@ -1134,10 +1134,10 @@ public class ColorGame : MonoBehaviour {
 		mMovFloor.SetActive(true);
 		mMovFloor.transform.localPosition = mFloorPos;
 		//step the colour back two, so the slide's step forward leaves it one back
-		int col = ((int)mFloorInfo[mNewPosX, mNewPosY] & 0x0F);
+		int col = ((int)mFloorInfo[mNewPosX, mNewPosY] & (int)BlockInfo.EWALL_FLAG.COL_MASK);
 		int back = (col + mPanelCol - 3) % mPanelCol + 1;
 		mColorScoreNow += back - col;
-		mFloorInfo[mNewPosX, mNewPosY] = (BlockInfo.EWALL_FLAG)(0x0100 | back);
+		mFloorInfo[mNewPosX, mNewPosY] = BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)back;
 		mMovFloor.GetComponent<SpriteRenderer>().color = mBlockInfo.GetPanelColor(mFloorInfo[mNewPosX, mNewPosY], mColIndex, mPanelCol);
 
 		//開始時間初期化
@@ -1205,9 +1205,9 @@ public class ColorGame : MonoBehaviour {
 			
 			//----色情報を計算する
 			//新たに「新しい色」を計算しないといけない
-			int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & 0x0F);
+			int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & (int)BlockInfo.EWALL_FLAG.COL_MASK);
 			int col2 = (col % mPanelCol) + 1;
-			Color col3 = mBlockInfo.GetPanelColor( (BlockInfo.EWALL_FLAG)(0x0100|col2), mColIndex, mPanelCol );
+			Color col3 = mBlockInfo.GetPanelColor( BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2, mColIndex, mPanelCol );
 			
 			//旧情報はPanelMask付いているからそのままでいい
 			Color col1 = mBlockInfo.GetPanelColor( mFloorInfo[mNewPosX,mNewPosY], mColIndex, mPanelCol );
@@ -1231,7 +1231,7 @@ public class ColorGame : MonoBehaviour {
 			mFloorTime = mWaitTime;
 			
 			//以前の位置を更新する パネルマークを外し色マークをつける
-			mFloorInfo[mOldPosX,mOldPosY] = (BlockInfo.EWALL_FLAG)(0x0100| col2 );
+			mFloorInfo[mOldPosX,mOldPosY] = BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2;
 			
 			mFloorInfo[mNewPosX,mNewPosY] = 0;	//パネル移動なので移動元は何もなくなる
 			
@@ -1259,11 +1259,11 @@ public class ColorGame : MonoBehaviour {
 				//色を移動先の色にする
 				nowX = mOldPosX;
 				nowY = mOldPosY;
-				int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & 0x0F);
+				int col = ((int)mFloorInfo[mNewPosX,mNewPosY] & (int)BlockInfo.EWALL_FLAG.COL_MASK);
 				int col2 = (col % mPanelCol) + 1;
-				Color col3 = mBlockInfo.GetPanelColor( (BlockInfo.EWALL_FLAG)(0x0100|col2), mColIndex, mPanelCol );
+				Color col3 = mBlockInfo.GetPanelColor( BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2, mColIndex, mPanelCol );
 				
-				mFloorInfo[mOldPosX,mOldPosY] = (BlockInfo.EWALL_FLAG)(0x0100| col2 );
+				mFloorInfo[mOldPosX,mOldPosY] = BlockInfo.EWALL_FLAG.PANEL | (BlockInfo.EWALL_FLAG)col2;
 				
 				mFloorInfo[mNewPosX,mNewPosY] = 0;	//パネル移動なので移動元は何もなくなる
 				strName = string.Format("{0}_{1}", nowX, nowY);
