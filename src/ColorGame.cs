@@ -1317,11 +1317,11 @@ public class ColorGame : MonoBehaviour {
 
 		if (oldCnt != GameStrokeCount)
 		{
-			int and = mStrokeVal / 2;
-			int wait = 4 * ((and + 7) / 8);//リズム8分音符で数えたい
+			int half = mStrokeVal / 2;
+			int wait = 4 * ((half + 7) / 8);//リズム8分音符で数えたい
 			wait = Math.Min(wait, 10);
 
-			if (and > GameStrokeCount)
+			if (half > GameStrokeCount)
 			{
 				if (GameStrokeCount <= wait)
 				{

@@ -225,14 +225,14 @@ public class GameMainCtrl : MonoBehaviour {
 			mColorGame.AutoCreate(mDemoStgSize[mDemoStgCnt], mDemoStgSize[mDemoStgCnt], 6, mStageSeed, mDemoStgStrk[mDemoStgCnt]);
 			mColorGame.ResetGame();
 			{
-				float	v3;
-				float 	wv3;
+				float	offsetY;
+				float 	stageOffsetY;
 
-				v3 = -this.transform.parent.transform.localPosition.y + mDemoStgOffs[mDemoStgCnt];
-				wv3 = v3 / Camera.main.orthographicSize * mColorGame.GetGameCamera().orthographicSize;
-				mColorGame.SetStageOffsetY(wv3);
+				offsetY = -this.transform.parent.transform.localPosition.y + mDemoStgOffs[mDemoStgCnt];
+				stageOffsetY = offsetY / Camera.main.orthographicSize * mColorGame.GetGameCamera().orthographicSize;
+				mColorGame.SetStageOffsetY(stageOffsetY);
 				this.transform.FindChild("GAME_Stage").transform.localPosition = new Vector3(
-					-(float)mColorGame.GetStageWidth() * 0.5f, mColorGame.GetStageHeight() * 0.5f + (v3 - wv3), 0.0f );
+					-mColorGame.GetStageWidth() * 0.5f, mColorGame.GetStageHeight() * 0.5f + (offsetY - stageOffsetY), 0.0f );
 			}
 
 			mRnum = ERNUM.DEMO_READY;
@@ -1014,13 +1014,13 @@ public class GameMainCtrl : MonoBehaviour {
 		mTextStroke.text = string.Format("{0,4}", mColorGame.GameStrokeCount   ) + "/" + mColorGame.GameStrokeMax.ToString();
 
 		{
-			float	v3;
-			float 	wv3;
-			v3 = -this.transform.parent.transform.localPosition.y;
-			wv3 = v3 / Camera.main.orthographicSize * mColorGame.GetGameCamera().orthographicSize;
-			mColorGame.SetStageOffsetY(wv3);
+			float	offsetY;
+			float 	stageOffsetY;
+			offsetY = -this.transform.parent.transform.localPosition.y;
+			stageOffsetY = offsetY / Camera.main.orthographicSize * mColorGame.GetGameCamera().orthographicSize;
+			mColorGame.SetStageOffsetY(stageOffsetY);
 			this.transform.FindChild("GAME_Stage").transform.localPosition = new Vector3(
-				-(float)mColorGame.GetStageWidth() * 0.5f, mColorGame.GetStageHeight() * 0.5f + (v3 - wv3), 0.0f );
+				-mColorGame.GetStageWidth() * 0.5f, mColorGame.GetStageHeight() * 0.5f + (offsetY - stageOffsetY), 0.0f );
 		}
 
 		mRnum = ERNUM.OPEN;
